@@ -6,6 +6,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Object = UnityEngine.Object;
 
+Scenes.relayAddress = args.FirstOrDefault();
 SceneManager.scenes = Scenes.list;
 SceneManager.LoadScene(0);
 Dictionary<KeyCode, double> releaseAt = new();
@@ -45,6 +46,8 @@ while (true)
 /// </summary>
 public static class Scenes
 {
+    // The tap relay's base address, from the command line; null keeps NoteHitter's own.
+    public static string relayAddress;
     public static string[] charts = { "x...\n.x..\nx.x.\n...x\nx...\n.xx.\nx..x\n....\nx...", "...x\n..x.\n.x..\nx...\n.x.x\nx.x.\nxxxx" };
     public static Action[] list = { () => new GameObject().AddComponent<LevelController>(), () => Level(charts[0]), () => Level(charts[1]) };
 
@@ -71,16 +74,20 @@ public static class Scenes
         }
         NoteHitter hitter = Set(new GameObject().AddComponent<NoteHitter>(), "characters", singers);
         hitter.transform.position = new Vector3(0, -1, 0);
+        if (relayAddress != null)
+        {
+            Set(hitter, "relayAddress", relayAddress);
+        }
         Set(new GameObject().AddComponent<NoteSpawner>(), "bpm", 120f, "speed", 4f, "players", 4f, "beats", beats, "offset", new Vector3(0, 4, 0), "levelFile", chart);
         Set(new GameObject().AddComponent<LevelTimer>(), "levelTime", 8f);
     }
 
-    // Sets serialized fields by name, private ones too, as loading a scene does.
+    // Sets private serialized fields by name, as loading a scene does.
     static T Set<T>(T component, params object[] fields)
     {
         for (int i = 0; i < fields.Length; i += 2)
         {
-            typeof(T).GetField((string)fields[i], BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(component, fields[i + 1]);
+            typeof(T).GetField((string)fields[i], BindingFlags.Instance | BindingFlags.NonPublic).SetValue(component, fields[i + 1]);
         }
         return component;
     }

@@ -8,6 +8,8 @@ public class NoteHitter : MonoBehaviour
     string inputs;
     [SerializeField] CharacterActionScript[] characters;
     public float timeBetweenBeats;
+    // The tap relay's base address.
+    [SerializeField] string relayAddress = "https://tap-relay.example/api/";
 
     // Start is called before the first frame update
     void Start()
@@ -26,19 +28,19 @@ public class NoteHitter : MonoBehaviour
         {
             // Not awaited: CheckNote below reads the inputs from the last completed response, not
             // this one.
-            StartCoroutine(Get("https://tap-relay.example/api/tap/1"));
+            StartCoroutine(Get(relayAddress + "tap/1"));
 
             Debug.Log(inputs);
             CheckNote(FindObjectsOfType<NoteScript>());
 
             // Writes the JSON string "0" to each player's tap slot after checking notes.
-            StartCoroutine(Put("https://tap-relay.example/api/Tap/1", "\"0\""));
+            StartCoroutine(Put(relayAddress + "Tap/1", "\"0\""));
 
-            StartCoroutine(Put("https://tap-relay.example/api/Tap/2", "\"0\""));
+            StartCoroutine(Put(relayAddress + "Tap/2", "\"0\""));
 
-            StartCoroutine(Put("https://tap-relay.example/api/Tap/3", "\"0\""));
+            StartCoroutine(Put(relayAddress + "Tap/3", "\"0\""));
 
-            StartCoroutine(Put("https://tap-relay.example/api/Tap/4", "\"0\""));
+            StartCoroutine(Put(relayAddress + "Tap/4", "\"0\""));
 
             yield return new WaitForSeconds(0.25f);
         }

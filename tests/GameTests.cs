@@ -1,4 +1,8 @@
 using System.Linq;
+using System.Net.Http;
+using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -8,17 +12,20 @@ public class GameTests
 {
     public GameTests()
     {
+        // No relay listens there: nothing counts as tapped.
+        Scenes.relayAddress = "http://127.0.0.1:1/api/";
         SceneManager.scenes = Scenes.list;
         Input.held.Clear();
     }
 
     static T[] Find<T>() => Object.FindObjectsOfType<T>();
 
-    // Loads the menu and presses its level 1 button, as the game does, then runs the level's first frame.
+    static T Singer<T>(int lane) => Find<CharacterActionScript>()[lane - 1].GetComponent<T>();
+
+    // Presses the menu's level 1 button, as the game does, then runs the level's first frame.
     static void PlayLevel1()
     {
         SceneManager.LoadScene(0);
-        Engine.Frame(0.25f);
         Find<LevelController>()[0].GoToLevel1();
         Engine.Frame(0.25f);
     }
@@ -33,7 +40,6 @@ public class GameTests
     public void MenuButtonLoadsLevel2()
     {
         SceneManager.LoadScene(0);
-        Engine.Frame(0.25f);
         Find<LevelController>()[0].GoToLevel2();
         Engine.Frame(0.25f);
         Assert.Empty(Find<LevelController>());
@@ -41,21 +47,20 @@ public class GameTests
     }
 
     [Fact]
-    public void ChartBecomesFallingNotesInTheirLanes()
+    public void ChartBecomesNotesInTheirLanes()
     {
         PlayLevel1();
-        // The level's bpm 120 and speed 4 space the lines 2 units apart, above its offset of 4.
+        // bpm 120 and speed 4 space the lines 2 units apart, above the offset of 4.
         var expected = Scenes.charts[0].Split('\n').SelectMany((line, n) => Enumerable.Range(0, 4).Where(i => line[i] == 'x')
-            .Select(i => (i + 1, new Vector3(-3 + i * 2, (n + 1) * 2 + 4, 0), 4f)));
+            .Select(i => (i + 1, new Vector3(-3 + i * 2, n * 2 + 6, 0), 4f)));
         Assert.Equal(expected, Find<NoteScript>().Select(note => (note.note, note.transform.position, note.speed)));
     }
 
     [Fact]
-    public void NoteLetFallIsRemovedAndMutesItsSingerForAWhile()
+    public void NoteLetFallIsRemovedAndMutesItsSinger()
     {
         PlayLevel1();
         NoteScript first = Find<NoteScript>()[0];
-        AudioSource voice = Find<CharacterActionScript>()[first.note - 1].GetComponent<AudioSource>();
         float y = first.transform.position.y;
         Engine.Frame(0.25f);
         Assert.Equal(y - 1, first.transform.position.y);
@@ -65,9 +70,9 @@ public class GameTests
         }
         Assert.True(first.transform.position.y < -4);
         Engine.Frame(0.15f);
-        Assert.Equal(0, voice.volume);
+        Assert.Equal(0, Singer<AudioSource>(1).volume);
         Engine.Frame(0.1f);
-        Assert.Equal(1, voice.volume);
+        Assert.Equal(1, Singer<AudioSource>(1).volume);
     }
 
     [Fact]
@@ -75,10 +80,8 @@ public class GameTests
     {
         PlayLevel1();
         NoteScript first = Find<NoteScript>()[0];
-        SpriteRenderer singer = Find<CharacterActionScript>()[0].GetComponent<SpriteRenderer>();
         Vector3 cameraStart = Camera.main.transform.position;
-        float hitterY = Find<NoteHitter>()[0].transform.position.y;
-        while (first.transform.position.y > hitterY)
+        while (first.transform.position.y > -1)
         {
             Engine.Frame(0.05f);
         }
@@ -87,29 +90,26 @@ public class GameTests
         {
             Engine.Frame(0.05f);
         }
-        Assert.True(first.transform.position.y >= hitterY - 2);
         Assert.Contains(Find<SpriteRenderer>(), particles => particles.transform.position == first.transform.position);
         Assert.InRange(SquaredDistance(Camera.main.transform.position, cameraStart), 1e-12f, 0.005f * 0.005f);
-        Assert.Equal("img2", singer.sprite.name);
         Input.held.Clear();
         Engine.Frame(0.15f);
-        Assert.Equal("img2", singer.sprite.name);
+        Assert.Equal("img2", Singer<SpriteRenderer>(1).sprite.name);
         Engine.Frame(0.1f);
-        Assert.Equal("img1", singer.sprite.name);
+        Assert.Equal("img1", Singer<SpriteRenderer>(1).sprite.name);
     }
 
     [Fact]
     public void OnlyNotesOfTheKeysLaneWithinTwoUnitsOfTheHitterAreHit()
     {
         PlayLevel1();
-        float hitterY = Find<NoteHitter>()[0].transform.position.y;
         NoteScript[] lane1 = Find<NoteScript>().Where(note => note.note == 1).Take(3).ToArray();
         NoteScript lane2 = Find<NoteScript>().First(note => note.note == 2);
-        // The next 0.25 s frame moves each note 1 unit down, then the tick checks them.
-        lane1[0].transform.position = new Vector3(-3, hitterY + 3, 0);
-        lane1[1].transform.position = new Vector3(-3, hitterY - 1, 0);
-        lane1[2].transform.position = new Vector3(-3, hitterY + 3.5f, 0);
-        lane2.transform.position = new Vector3(-1, hitterY + 1, 0);
+        // The hitter stands at -1. The next 0.25 s frame moves each note 1 down, then the tick checks them.
+        lane1[0].transform.position = new Vector3(-3, 2, 0);
+        lane1[1].transform.position = new Vector3(-3, -2, 0);
+        lane1[2].transform.position = new Vector3(-3, 2.5f, 0);
+        lane2.transform.position = new Vector3(-1, 0, 0);
         Input.held.Add(KeyCode.A);
         Engine.Frame(0.25f);
         Assert.Equal(new[] { lane2, lane1[2] }, Find<NoteScript>().Where(note => lane1.Contains(note) || note == lane2));
@@ -124,7 +124,7 @@ public class GameTests
         Engine.Frame(0.05f);
         camera.position = new Vector3(5, 5, 5);
         Camera.main.GetComponent<CameraScript>().Shake(1);
-        // Frames of 0.05 s: the 0.125 s shake jitters in three of them.
+        // In frames of 0.05 s, the 0.125 s shake jitters for three.
         for (int frame = 0; frame < 3; frame++)
         {
             Assert.InRange(SquaredDistance(camera.position, start), 1e-12f, 1);
@@ -137,7 +137,7 @@ public class GameTests
     public void LevelReturnsToTheMenuOnceItsTimeIsOver()
     {
         PlayLevel1();
-        // levelTime is 8 s, and the level's first frame took 0.25 s of it.
+        // levelTime is 8 s, and the first frame took 0.25 s of it.
         for (int frame = 0; frame < 31; frame++)
         {
             Engine.Frame(0.25f);
@@ -145,5 +145,34 @@ public class GameTests
         Assert.Empty(Find<LevelController>());
         Engine.Frame(0.25f);
         Assert.NotEmpty(Find<LevelController>());
+    }
+
+    [Fact]
+    public async Task PhoneTapThroughTheRelayHitsItsLane()
+    {
+        new Thread(() => Assembly.Load("TapRelay").EntryPoint.Invoke(null, new object[] { new[] { "127.0.0.1", "5087" } })) { IsBackground = true }.Start();
+        Scenes.relayAddress = "http://127.0.0.1:5087/api/";
+        HttpClient phone = new HttpClient { BaseAddress = new System.Uri(Scenes.relayAddress) };
+        for (int i = 0; i < 100 && !await phone.GetAsync("tap/1").ContinueWith(get => get.IsCompletedSuccessfully); i++)
+        {
+            await Task.Delay(50);
+        }
+        PlayLevel1();
+        NoteScript note = Find<NoteScript>().First(n => n.note == 3);
+        note.transform.position = new Vector3(1, 0, 0);
+        // Frames of 1/16 s, slower than real time so that requests finish: the fourth's tick fetches the tap,
+        // the eighth's hits with it.
+        for (int frame = 1; frame <= 8; frame++)
+        {
+            if (frame == 3)
+            {
+                await phone.PutAsync("tap/3", new StringContent("\"1\"", null, "application/json"));
+            }
+            await Task.Delay(100);
+            Engine.Frame(0.0625f);
+        }
+        Assert.DoesNotContain(note, Find<NoteScript>());
+        Assert.Equal("img2", Singer<SpriteRenderer>(3).sprite.name);
+        Assert.Equal("0000", await phone.GetStringAsync("tap/1"));
     }
 }

@@ -110,7 +110,7 @@ namespace UnityEngine
 
         internal void Call(string method) => GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(this, null);
 
-        // Runs the routine to its first yield; Engine.Frame resumes it.
+        // Runs to the first yield; Engine.Frame resumes it.
         public void StartCoroutine(IEnumerator routine)
         {
             if (routine.MoveNext())
@@ -162,13 +162,8 @@ namespace UnityEngine
         {
             get
             {
-                Vector3 p;
-                do
-                {
-                    p = new Vector3(Next(), Next(), Next());
-                }
-                while (p.x * p.x + p.y * p.y + p.z * p.z > 1);
-                return p;
+                Vector3 p = new Vector3(Next(), Next(), Next());
+                return p.x * p.x + p.y * p.y + p.z * p.z <= 1 ? p : insideUnitSphere;
             }
         }
 
@@ -229,7 +224,7 @@ namespace UnityEngine.Networking
 
     public class UnityWebRequest : IDisposable
     {
-        public enum Result { InProgress, Success, ConnectionError, ProtocolError }
+        public enum Result { Success, ConnectionError, ProtocolError }
 
         static readonly HttpClient client = new();
         HttpRequestMessage message;
@@ -241,7 +236,6 @@ namespace UnityEngine.Networking
 
         public static UnityWebRequest Put(string uri, string bodyData) => new UnityWebRequest { message = new HttpRequestMessage(HttpMethod.Put, uri) { Content = new StringContent(bodyData) } };
 
-        // The body's headers, such as Content-Type.
         public void SetRequestHeader(string name, string value)
         {
             message.Content.Headers.Remove(name);

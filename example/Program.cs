@@ -48,7 +48,7 @@ public static class Scenes
 {
     // The tap relay's base address, from the command line; null keeps NoteHitter's own.
     public static string relayAddress;
-    public static string[] charts = { "x...\n.x..\nx.x.\n...x\nx...\n.xx.\nx..x\n....\nx...", "...x\n..x.\n.x..\nx...\n.x.x\nx.x.\nxxxx" };
+    public static string[] charts = { "x...\n.x..\nx.x.\n...x\nx...\n.xx.\nx..x\n....\nx...\n", "...x\n..x.\n.x..\nx...\n.x.x\nx.x.\nxxxx" };
     public static Action[] list = { () => new GameObject().AddComponent<LevelController>(), () => Level(charts[0]), () => Level(charts[1]) };
 
     static void Level(string chart)

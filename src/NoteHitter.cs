@@ -26,21 +26,33 @@ public class NoteHitter : MonoBehaviour
     {
         while (true)
         {
-            // Not awaited: CheckNote below reads the inputs from the last completed response, not
-            // this one.
-            StartCoroutine(Get(relayAddress + "tap/1"));
+            // Awaited, so that CheckNote below reads this tick's response.
+            yield return StartCoroutine(Get(relayAddress + "tap/1"));
 
             Debug.Log(inputs);
             CheckNote(FindObjectsOfType<NoteScript>());
 
-            // Writes the JSON string "0" to each player's tap slot after checking notes.
-            StartCoroutine(Put(relayAddress + "Tap/1", "\"0\""));
+            // Writes the JSON string "0" to each tapped player's slot after checking notes, so that a tap
+            // that came after the read stays for the next tick.
+            if (IsTapped(0))
+            {
+                StartCoroutine(Put(relayAddress + "Tap/1", "\"0\""));
+            }
 
-            StartCoroutine(Put(relayAddress + "Tap/2", "\"0\""));
+            if (IsTapped(1))
+            {
+                StartCoroutine(Put(relayAddress + "Tap/2", "\"0\""));
+            }
 
-            StartCoroutine(Put(relayAddress + "Tap/3", "\"0\""));
+            if (IsTapped(2))
+            {
+                StartCoroutine(Put(relayAddress + "Tap/3", "\"0\""));
+            }
 
-            StartCoroutine(Put(relayAddress + "Tap/4", "\"0\""));
+            if (IsTapped(3))
+            {
+                StartCoroutine(Put(relayAddress + "Tap/4", "\"0\""));
+            }
 
             yield return new WaitForSeconds(0.25f);
         }

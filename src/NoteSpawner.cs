@@ -21,7 +21,7 @@ public class NoteSpawner : MonoBehaviour
         float timeInSeconds = 60 / bpm * speed;
         float yScale = 0;
         
-        // Each line is one beat, and every line needs at least players characters.
+        // Each line is one beat; lanes past a short line's end are empty.
         level = levelFile.Split('\n');
 
         foreach (var line in level)
@@ -30,7 +30,7 @@ public class NoteSpawner : MonoBehaviour
             yScale++;
             for (int i = 0; i < players; i++)
             {
-                if(line[i] == 'x')
+                if(i < line.Length && line[i] == 'x')
                 {
                     GameObject note = Instantiate(beats[i]);
                     note.GetComponent<NoteScript>().speed = speed;

@@ -12,8 +12,8 @@ public class GameTests
 {
     public GameTests()
     {
-        // No relay listens there: nothing counts as tapped.
-        Scenes.relayAddress = "http://127.0.0.1:1/api/";
+        // No relay: each request fails at once, and nothing counts as tapped.
+        Scenes.relayAddress = "";
         SceneManager.scenes = Scenes.list;
         Input.held.Clear();
     }
@@ -51,7 +51,7 @@ public class GameTests
     {
         PlayLevel1();
         // bpm 120 and speed 4 space the lines 2 units apart, above the offset of 4.
-        var expected = Scenes.charts[0].Split('\n').SelectMany((line, n) => Enumerable.Range(0, 4).Where(i => line[i] == 'x')
+        var expected = Scenes.charts[0].Split('\n').SelectMany((line, n) => Enumerable.Range(0, 4).Where(i => line.PadRight(4)[i] == 'x')
             .Select(i => (i + 1, new Vector3(-3 + i * 2, n * 2 + 6, 0), 4f)));
         Assert.Equal(expected, Find<NoteScript>().Select(note => (note.note, note.transform.position, note.speed)));
     }
@@ -160,19 +160,19 @@ public class GameTests
         PlayLevel1();
         NoteScript note = Find<NoteScript>().First(n => n.note == 3);
         note.transform.position = new Vector3(1, 0, 0);
-        // Frames of 1/16 s, slower than real time so that requests finish: the fourth's tick fetches the tap,
-        // the eighth's hits with it.
+        // Frames of 1/16 s, slower than real time so that requests finish: the fifth's tick fetches tap 3, the
+        // seventh hits with it; tap 4, sent between, stays.
         for (int frame = 1; frame <= 8; frame++)
         {
-            if (frame == 3)
+            if (frame == 5 || frame == 7)
             {
-                await phone.PutAsync("tap/3", new StringContent("\"1\"", null, "application/json"));
+                await phone.PutAsync(frame == 5 ? "tap/3" : "tap/4", new StringContent("\"1\"", null, "application/json"));
             }
-            await Task.Delay(100);
+            await Task.Delay(250);
             Engine.Frame(0.0625f);
         }
         Assert.DoesNotContain(note, Find<NoteScript>());
         Assert.Equal("img2", Singer<SpriteRenderer>(3).sprite.name);
-        Assert.Equal("0000", await phone.GetStringAsync("tap/1"));
+        Assert.Equal("0001", await phone.GetStringAsync("tap/1"));
     }
 }

@@ -34,7 +34,7 @@ namespace UnityEngine
             foreach (IEnumerator routine in running)
             {
                 object wait = routine.Current;
-                if (!coroutines.Contains(routine) || wait is WaitForSeconds w && (w.left -= deltaTime) > 0 || wait is Task t && !t.IsCompleted)
+                if (!coroutines.Contains(routine) || wait is WaitForSeconds w && (w.left -= deltaTime) > 0 || wait is Task t && !t.IsCompleted || wait is IEnumerator e && coroutines.Contains(e))
                 {
                     continue;
                 }
@@ -110,13 +110,18 @@ namespace UnityEngine
 
         internal void Call(string method) => GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(this, null);
 
-        // Runs to the first yield; Engine.Frame resumes it.
-        public void StartCoroutine(IEnumerator routine)
+        // Runs to its first wait that isn't over; Engine.Frame resumes it. Yielding the routine waits for its end.
+        public IEnumerator StartCoroutine(IEnumerator routine)
         {
-            if (routine.MoveNext())
+            while (routine.MoveNext())
             {
-                Engine.coroutines.Add(routine);
+                if (routine.Current is not Task { IsCompleted: true })
+                {
+                    Engine.coroutines.Add(routine);
+                    break;
+                }
             }
+            return routine;
         }
     }
 
@@ -242,7 +247,6 @@ namespace UnityEngine.Networking
             message.Content.Headers.Add(name, value);
         }
 
-        // A coroutine that yields the returned task resumes once the request has finished.
         public async Task SendWebRequest()
         {
             try

@@ -24,7 +24,7 @@ public class NoteScript : MonoBehaviour
     void Update()
     {
         // Falls at speed units per second.
-        transform.position = transform.position += Vector3.up * -1 * speed * Time.deltaTime;
+        transform.position += Vector3.up * -1 * speed * Time.deltaTime;
         // Going below y = -4 counts as a miss. A matching character must exist, or
         // characterActionScript is null here.
         if (transform.position.y < -4)

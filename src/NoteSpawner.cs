@@ -18,7 +18,7 @@ public class NoteSpawner : MonoBehaviour
     {
         // Spacing per chart line is seconds per beat times fall speed. At bpm 120 and speed 4,
         // that is 0.5 × 4 = 2 units.
-        float timeInSeconds = 60 / bpm * speed;
+        float lineSpacing = 60 / bpm * speed;
         float yScale = 0;
         
         // Each line is one beat; lanes past a short line's end are empty.
@@ -35,7 +35,7 @@ public class NoteSpawner : MonoBehaviour
                     GameObject note = Instantiate(beats[i]);
                     note.GetComponent<NoteScript>().speed = speed;
                     // Lanes sit 2 units apart: x = -3, -1, 1, 3, plus offset.
-                    note.transform.position = new Vector3(-3 + i*2, timeInSeconds * yScale, 0) + offset;
+                    note.transform.position = new Vector3(-3 + i*2, lineSpacing * yScale, 0) + offset;
                 }
             }
         }

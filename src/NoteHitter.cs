@@ -105,7 +105,7 @@ public class NoteHitter : MonoBehaviour
                     }
                 }
                 if (IsTapped(2) || Input.GetKey(KeyCode.D))
-                    {
+                {
                     if (notescript.note == 3)
                     {
                         notescript.NoteHit();
